@@ -26,8 +26,7 @@ namespace Task1API.Controllers
         [Route("api/users/getUser/{id}")]
         public string GetUser(int id)
         {
-            User user = userData.getFirst();
-            return user.ToString();
+            return userData.getUserAsString(id);
         }
 
         [HttpPost]

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Task1API.WebApiApplication" Language="C#" %>
