@@ -34,18 +34,13 @@ namespace Task1API.Tests
             HttpConfiguration config = new HttpConfiguration();
             WebApiConfig.Register(config);
             client = new HttpClient(new HttpServer(config)) { BaseAddress = new Uri("http://localhost/") };
-            SignIn(1, "ann@example.com");
+            Thread.CurrentPrincipal = new ClaimsPrincipal(new ClaimsIdentity(
+                new[] { new Claim("userId", "1"), new Claim("email", "ann@example.com") }, "Bearer"));
         }
 
         public void Dispose()
         {
             client.Dispose();
-        }
-
-        static void SignIn(int userId, string email)
-        {
-            Thread.CurrentPrincipal = new ClaimsPrincipal(new ClaimsIdentity(
-                new[] { new Claim("userId", userId.ToString()), new Claim("email", email) }, "Bearer"));
         }
 
         HttpResponseMessage Send(HttpMethod method, string path, object body = null)
