@@ -7,12 +7,20 @@ using System.Web.Mvc;
 using Task1API.Areas.HelpPage;
 using Task1API.Areas.HelpPage.Controllers;
 using Task1API.Controllers;
+using Task1API.Models.DataContexts;
 using Xunit;
 
 namespace Task1API.Tests
 {
     public class SiteTests
     {
+        static SiteTests()
+        {
+            // Mono's System.Web turns the configuration system over to machine.config once the help page has run:
+            // Entity Framework reads this assembly's App.config first.
+            new Task1DatabaseEntities().Database.Connection.Dispose();
+        }
+
         [Fact]
         public void HomePageIsTitledHomePage()
         {
