@@ -70,7 +70,10 @@ namespace Task1API.Tests
         [Fact]
         public void RegisterGivesTheConfirmationCodeAndRefusesAMissingField()
         {
+            Thread.CurrentPrincipal = new ClaimsPrincipal(new ClaimsIdentity());
+            long before = DateTime.Now.Ticks;
             string code = Register("account", "ann@example.com");
+            Assert.False(long.TryParse(code.Substring(1), out long ticks) && ticks >= before && ticks <= DateTime.Now.Ticks, "the code comes from the clock");
             Assert.Equal(code, Text(HttpMethod.Get, "api/account/getConfirmationCode?email=ann@example.com"));
             Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Post, "api/account/register",
                 new { First_Name = "Bob", Email = "bob@example.com", Password = "secret" }).StatusCode);
@@ -90,28 +93,36 @@ namespace Task1API.Tests
         }
 
         [Fact]
-        public void AccountDetailsAreFoundByEmailAndById()
+        public void AccountDetailsAreFoundByEmailAndByIdForTheCallerOnly()
         {
             Register("account", "ann@example.com");
+            Register("account", "bob@example.com");
             Assert.Contains("\"Id\":1", Text(HttpMethod.Get, "api/account/getAccountDetails?email=ann@example.com"));
             Assert.Contains("ann@example.com", Text(HttpMethod.Get, "api/account/getAccountDetails/1"));
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/getAccountDetails?email=cid@example.com").StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/getAccountDetails/3").StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/getAccountDetails?email=bob@example.com").StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/getAccountDetails/2").StatusCode);
         }
 
         [Fact]
-        public void UpdateChangesTheDetails()
+        public void UpdateChangesTheCallersDetails()
         {
             Register("account", "ann@example.com");
+            Register("account", "bob@example.com");
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Put, "api/account/update",
+                new { Id = 2, First_Name = "Bob", Last_Name = "Ray", Email = "bob@example.com", Password = "taken" }).StatusCode);
             Text(HttpMethod.Put, "api/account/update",
                 new { Id = 1, First_Name = "Anna", Last_Name = "Lee", Email = "anna@example.com", Password = "secret" });
             Assert.Contains("\"First_Name\":\"Anna\"", Text(HttpMethod.Get, "api/account/getAccountDetails?email=anna@example.com"));
         }
 
         [Fact]
-        public void DeRegisterRemovesTheUserAndItsCodes()
+        public void DeRegisterRemovesTheCallerAndItsCodes()
         {
             Register("account", "ann@example.com");
+            Register("account", "bob@example.com");
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Delete, "api/account/deRegister/2").StatusCode);
             Text(HttpMethod.Get, "api/account/GetResetPasswordCode?email=ann@example.com");
             Text(HttpMethod.Delete, "api/account/deRegister/1");
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/getAccountDetails/1").StatusCode);
@@ -125,6 +136,8 @@ namespace Task1API.Tests
             Register("account", "ann@example.com");
             string code = Text(HttpMethod.Get, "api/account/GetResetPasswordCode?email=ann@example.com");
             Assert.Equal(code, Text(HttpMethod.Get, "api/account/GetResetPasswordCode?email=ann@example.com"));
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/GetResetPasswordCode?email=bob@example.com").StatusCode);
+            Register("account", "bob@example.com");
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/GetResetPasswordCode?email=bob@example.com").StatusCode);
             Assert.Equal("changed", Text(HttpMethod.Post, "api/account/changePassword", new { Code = code, Password = "changed" }));
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Post, "api/account/changePassword", new { Code = code, Password = "again" }).StatusCode);
@@ -157,6 +170,9 @@ namespace Task1API.Tests
             Assert.Equal(code, Text(HttpMethod.Get, "api/secureaccount/getConfirmationCode?email=ann@example.com"));
             Text(HttpMethod.Post, "api/secureaccount/confirmAccount", code);
             Assert.Contains("ann@example.com", Text(HttpMethod.Get, "api/secureaccount/getAccountDetails/1"));
+            Register("secureaccount", "bob@example.com");
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/secureaccount/GetResetPasswordCode?email=bob@example.com").StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Delete, "api/secureaccount/deRegister/2").StatusCode);
             Text(HttpMethod.Delete, "api/secureaccount/deRegister/1");
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/secureaccount/getAccountDetails?email=ann@example.com").StatusCode);
         }
@@ -198,6 +214,7 @@ namespace Task1API.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, Send(HttpMethod.Get, "api/account/getresponse").StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, Send(HttpMethod.Post, "api/secureaccount/response", new { email = "ann@example.com" }).StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/getConfirmationCode?email=ann@example.com").StatusCode);
+            Register("secureaccount", "ann@example.com");
         }
     }
 }

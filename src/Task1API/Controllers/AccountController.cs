@@ -65,7 +65,7 @@ namespace Task1API.Controllers
         {
 
             UserModel user = accountRepo.getAccountDetailsWithEmail(email);
-            if (user != null)
+            if (user != null && isCallersAccount(user.Id))
             {
                 return Ok(user);
             }
@@ -79,7 +79,7 @@ namespace Task1API.Controllers
         public IHttpActionResult GetAccountDetails(int id)
         {
             UserModel user = accountRepo.getAccountDetailsWithId(id);
-            if (user != null)
+            if (user != null && isCallersAccount(id))
             {
                 return Ok(user);
             }
@@ -92,6 +92,7 @@ namespace Task1API.Controllers
 
 
 
+        [AllowAnonymous]
         [HttpPost]
         [ResponseType(typeof(string))]
         [Route("register")]
@@ -122,6 +123,8 @@ namespace Task1API.Controllers
         {
             if (ModelState.IsValid)
             {
+                if (!isCallersAccount(user.Id))
+                    return NotFound();
                 if (accountRepo.updateAccount(user))
                 {
                     return Ok();
@@ -141,6 +144,8 @@ namespace Task1API.Controllers
         {
             if (ModelState.IsValid)
             {
+                if (!isCallersAccount(id))
+                    return NotFound();
                 if (accountRepo.deleteAccount(id))
                 {
                     return Ok();
@@ -199,6 +204,8 @@ namespace Task1API.Controllers
         [Route("GetResetPasswordCode")]
         public IHttpActionResult GetResetPasswordCode(string email)
         {
+            if (!isCallersAccount(accountRepo.getUserIdWithEmail(email)))
+                return NotFound();
             string code = accountRepo.getResetPassowrdCodeForUserWithEmail(email);
             if (code == "invalidEmail")
                 return NotFound();
@@ -206,6 +213,11 @@ namespace Task1API.Controllers
                 return Ok(code);
         }
 
+        bool isCallersAccount(int id)
+        {
+            var identity = (System.Security.Claims.ClaimsIdentity)User.Identity;
+            return identity.FindFirst(claim => claim.Type == "userId").Value == id.ToString();
+        }
 
 
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Data.Entity.Validation;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Web;
 using Task1API.Models.DataContexts;
 using Task1API.Models.DataModels.Interfaces;
@@ -271,8 +272,10 @@ namespace Task1API.Models.DataModels.Implementations
 
         public string generateUniqueCodeForId(int id)
         {
-            DateTime time = DateTime.Now;
-            string code = id + time.Ticks.ToString();
+            byte[] random = new byte[8];
+            using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
+                generator.GetBytes(random);
+            string code = id + BitConverter.ToUInt64(random, 0).ToString("D20");
             return code;
         }
 
