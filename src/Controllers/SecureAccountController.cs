@@ -156,10 +156,10 @@ namespace Task1API.Controllers
         [Route("changePassword")]
         public IHttpActionResult ChangePassword(UserModel user)
         {
-            string password = accountRepo.changePassword(user.Code, user.Password);
-            if (password == "ok")
+            string result = accountRepo.changePassword(user.Code, user.Password);
+            if (result == "ok")
                 return Ok(user.Password);
-            else if (password == "error")
+            else if (result == "error")
                 return StatusCode(HttpStatusCode.InternalServerError);
             else
                 return NotFound();
@@ -197,7 +197,7 @@ namespace Task1API.Controllers
         {
             if (!isCallersAccount(accountRepo.getUserIdWithEmail(email)))
                 return NotFound();
-            string code = accountRepo.getResetPassowrdCodeForUserWithEmail(email);
+            string code = accountRepo.getResetPasswordCodeForUserWithEmail(email);
             if (code == "invalidEmail")
                 return NotFound();
             else

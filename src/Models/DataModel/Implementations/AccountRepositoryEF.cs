@@ -156,7 +156,7 @@ namespace Task1API.Models.DataModels.Implementations
             }
         }
 
-        public string getResetPassowrdCodeForUserWithId(int id)
+        public string getResetPasswordCodeForUserWithId(int id)
         {
             try
             {
@@ -183,7 +183,7 @@ namespace Task1API.Models.DataModels.Implementations
 
         }
 
-        public string getResetPassowrdCodeForUserWithEmail(string email)
+        public string getResetPasswordCodeForUserWithEmail(string email)
         {
             User user;
             if ((user = context.Users.FirstOrDefault(u => u.Email == email)) != null)
