@@ -275,8 +275,7 @@ namespace Task1API.Models.DataModels.Implementations
             byte[] random = new byte[8];
             using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
                 generator.GetBytes(random);
-            string code = id + BitConverter.ToUInt64(random, 0).ToString("D20");
-            return code;
+            return id + BitConverter.ToUInt64(random, 0).ToString("D20");
         }
 
         public int getUserIdWithEmail(string email)

@@ -43,8 +43,7 @@ namespace Task1API.Models.DataModels.Implementations
 
         public IEnumerable<UserModel> getAllUsersAsIEnumerable()
         {
-            IEnumerable<UserModel> users = new List<UserModel>();
-            users =
+            return
                     (from user in context.Users
                      select new UserModel
                      {
@@ -55,7 +54,6 @@ namespace Task1API.Models.DataModels.Implementations
                          Password = user.Password
                      }).ToList()
                     ;
-            return users;
         }
 
         public UserModel getUser(int id)
@@ -73,7 +71,7 @@ namespace Task1API.Models.DataModels.Implementations
                                 Email = user.Email,
                                 Password = user.Password
                             }
-                        ).Where<UserModel>(user => user.Id == id)
+                        ).Where(user => user.Id == id)
                          .First();
             }
             catch
