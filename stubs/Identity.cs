@@ -1,5 +1,5 @@
 // Stand-in for ASP.NET Identity and its Owin glue, which are not served here:
-// only the constructors and properties that IdentityConfig.cs uses. No job calls them.
+// only the constructors and properties that IdentityConfig.cs uses. Nothing in the site calls them.
 using System.Data.Entity;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.Owin;

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Task1API.Tests
 {
-    // The API jobs through Web API's own pipeline, as WebApiConfig joins it, on a fresh SQLite database made from schema.sql.
+    // The API endpoints through Web API's own pipeline, as WebApiConfig joins it, on a fresh SQLite database made from schema.sql.
     public class ApiTests : IDisposable
     {
         readonly HttpClient client;
@@ -164,7 +164,7 @@ namespace Task1API.Tests
         }
 
         [Fact]
-        public void SecureAccountOffersTheSameJobs()
+        public void SecureAccountOffersTheSameEndpoints()
         {
             string code = Register("secureaccount", "ann@example.com");
             Assert.Equal(code, Text(HttpMethod.Get, "api/secureaccount/getConfirmationCode?email=ann@example.com"));
