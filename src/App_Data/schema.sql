@@ -18,3 +18,10 @@ CREATE TABLE ResetPasswords (
     User_Id int PRIMARY KEY REFERENCES Users (Id) ON DELETE CASCADE,
     ResetCode text
 );
+-- System.Data.SQLite does not turn foreign keys on, so the cascade above is done here as well.
+CREATE TRIGGER Users_Delete AFTER DELETE ON Users
+BEGIN
+    DELETE FROM AccountConfirmations WHERE User_Id = old.Id;
+    DELETE FROM Active_Users WHERE User_Id = old.Id;
+    DELETE FROM ResetPasswords WHERE User_Id = old.Id;
+END;

@@ -120,13 +120,14 @@ namespace Task1API.Tests
         [Fact]
         public void DeRegisterRemovesTheCallerAndItsCodes()
         {
-            Register("account", "ann@example.com");
+            string code = Register("account", "ann@example.com");
             Register("account", "bob@example.com");
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Delete, "api/account/deRegister/2").StatusCode);
-            Text(HttpMethod.Get, "api/account/GetResetPasswordCode?email=ann@example.com");
+            string resetCode = Text(HttpMethod.Get, "api/account/GetResetPasswordCode?email=ann@example.com");
             Text(HttpMethod.Delete, "api/account/deRegister/1");
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/getAccountDetails/1").StatusCode);
-            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, "api/account/getConfirmationCode?email=ann@example.com").StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Post, "api/account/confirmAccount", code).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Post, "api/account/changePassword", new { Code = resetCode, Password = "again" }).StatusCode);
             Assert.Equal(HttpStatusCode.InternalServerError, Send(HttpMethod.Delete, "api/account/deRegister/1").StatusCode);
         }
 
